@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -33,6 +34,19 @@ namespace UnnecessaryContent1.Tests
 			}
 			return log.ToString();
 		}
+
+		private static readonly Dictionary<string, string> DisplayNames = new Dictionary<string, string>
+		{
+			["NaotoSkin"] = "Naoto",
+			["GanyuSkin"] = "Ganyu",
+			["NanakoSkin"] = "NanakoTurret",
+			["YuSkin"] = "Mercenaryu",
+			["GanyuPaimonSkin"] = "GanyuPaimon",
+			["YukikoSkin"] = "Amagificer",
+			["DojimaSkin"] = "Enjima"
+		};
+
+		private static IEnumerable<SkinDef> AddedSkins() => BodyCatalog.skins.SelectMany(skins => skins.Skip(1));
 
 		private static SkinDef[] Skins(string bodyName) => BodyCatalog.GetBodySkins(BodyCatalog.FindBodyIndex(bodyName));
 
@@ -83,17 +97,37 @@ namespace UnnecessaryContent1.Tests
 			Run(Program.CreateBodies());
 			Language language = Program.LoadLanguage();
 
-			var displayNames = BodyCatalog.skins.SelectMany(skins => skins.Skip(1)).ToDictionary(s => s.name, s => language.GetLocalizedStringByToken(s.nameToken));
-			Assert.Equal(new Dictionary<string, string>
-			{
-				["NaotoSkin"] = "Naoto",
-				["GanyuSkin"] = "Ganyu",
-				["NanakoSkin"] = "NanakoTurret",
-				["YuSkin"] = "Mercenaryu",
-				["GanyuPaimonSkin"] = "GanyuPaimon",
-				["YukikoSkin"] = "Amagificer",
-				["DojimaSkin"] = "Enjima"
-			}, displayNames);
+			Assert.Equal(DisplayNames, AddedSkins().ToDictionary(s => s.name, s => language.GetLocalizedStringByToken(s.nameToken)));
+		}
+
+		// A body left out, or given fewer renderers than the plug-in's indices need.
+		[Theory]
+		[InlineData("MageBody", 0, new[] { "YukikoSkin" },
+			"[Warning:UnnecessaryContent1] Failed to add \"YukikoSkin\" skin to \"MageBody\"\n")]
+		[InlineData("HuntressBody", 2, new[] { "GanyuSkin", "GanyuPaimonSkin" },
+			"[Warning:UnnecessaryContent1] Failed to add \"GanyuSkin\" skin to \"HuntressBody\"\n[Warning:UnnecessaryContent1] Field causing issue: Renderer Infos\n[Error  :UnnecessaryContent1] System.IndexOutOfRangeException")]
+		[InlineData("EngiTurretBody", 0, new[] { "NanakoSkin", "DojimaSkin" },
+			"[Warning:UnnecessaryContent1] Failed to add \"DojimaSkin\" skin to \"EngiBody\"\n[Warning:UnnecessaryContent1] Field causing issue: Minion Skin Replacements\n")]
+		public void FailedSkinIsLoggedAndSkippedAndTheRestLand(string bodyName, int rendererCount, string[] failedSkins, string logged)
+		{
+			List<GameObject> bodies = Program.CreateBodies().Where(b => b.name != bodyName).ToList();
+			if (rendererCount > 0)
+				bodies.Add(Program.CreateBody(bodyName, rendererCount));
+
+			Assert.Contains(logged, Run(bodies.ToArray()));
+			Assert.Equal(DisplayNames.Keys.Except(failedSkins).OrderBy(n => n), AddedSkins().Select(s => s.name).OrderBy(n => n));
+		}
+
+		[Fact]
+		public void SkinDefAwakeIsHookedOutOnlyWhileTheSkinsAreBuilt()
+		{
+			// Their Awake would throw on the half-built skins, yet all seven are built.
+			Assert.Equal("", Run(Program.CreateBodies()));
+			Assert.Equal(7, AddedSkins().Count());
+
+			// Once the plug-in is done, a new SkinDef runs the game's Awake again.
+			Exception awake = Assert.Throws<TargetInvocationException>(() => ScriptableObject.CreateInstance<SkinDef>());
+			Assert.IsType<NullReferenceException>(awake.InnerException);
 		}
 	}
 }
