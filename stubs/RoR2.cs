@@ -52,7 +52,7 @@ namespace RoR2
 		public static void SetBodyPrefabs(GameObject[] newBodyPrefabs)
 		{
 			bodyPrefabs = newBodyPrefabs;
-			skins = Array.ConvertAll(newBodyPrefabs, body => body.GetComponent<ModelLocator>()?.modelTransform?.GetComponent<ModelSkinController>()?.skins ?? Array.Empty<SkinDef>());
+			skins = Array.ConvertAll(newBodyPrefabs, body => body.GetComponent<ModelLocator>().modelTransform.GetComponent<ModelSkinController>().skins);
 		}
 
 		public static GameObject FindBodyPrefab(string bodyName)
