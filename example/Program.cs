@@ -1,6 +1,5 @@
 using RoR2;
 using System;
-using System.Linq;
 using UnityEngine;
 using UnnecessaryContent1;
 
