@@ -103,10 +103,10 @@ namespace UnnecessaryContent1
 			// The no-op hook below replaces SkinDef.Awake while this mod creates its skins.
 			// CreateInstance runs Awake straight away, before any field is filled, so the game's
 			// own Awake never sees the half-built SkinDefs made here.
-			MethodInfo pleaseFuckingShutTheFuckupPleaseFuckingDie = typeof(SkinDef).GetMethod("Awake", BindingFlags.NonPublic | BindingFlags.Instance);
+			MethodInfo skinDefAwake = typeof(SkinDef).GetMethod("Awake", BindingFlags.NonPublic | BindingFlags.Instance);
 			// This must be added before the first CreateInstance<SkinDef> call below. If it is
 			// added later, Awake runs normally on each new skin.
-			HookEndpointManager.Add(pleaseFuckingShutTheFuckupPleaseFuckingDie, (Action<Action<SkinDef>, SkinDef>)Nothing);
+			HookEndpointManager.Add(skinDefAwake, (Action<Action<SkinDef>, SkinDef>)Nothing);
 			
 
 			AddCommandoBodyNaotoSkinSkin();
@@ -124,7 +124,7 @@ namespace UnnecessaryContent1
 			
 			// The hook is removed with the same method and a delegate of the same shape, so
 			// SkinDefs created after this point run their normal Awake again.
-			HookEndpointManager.Remove(pleaseFuckingShutTheFuckupPleaseFuckingDie, (Action<Action<SkinDef>, SkinDef>)Nothing);
+			HookEndpointManager.Remove(skinDefAwake, (Action<Action<SkinDef>, SkinDef>)Nothing);
 		}
 
 		private static void AddCommandoBodyNaotoSkinSkin()
