@@ -1,5 +1,4 @@
 using BepInEx;
-using EntityStates;
 using RoR2;
 using System;
 using System.Linq;
@@ -9,7 +8,6 @@ using UnityEngine;
 using UnityEngine.Rendering;
 using System.IO;
 using MonoMod.RuntimeDetour.HookGen;
-using MonoMod.RuntimeDetour;
 
 namespace UnnecessaryContent1
 {

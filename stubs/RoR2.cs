@@ -6,13 +6,6 @@ using System.Runtime.CompilerServices;
 using UnityEngine;
 using UnityEngine.Rendering;
 
-namespace EntityStates
-{
-	public class EntityState
-	{
-	}
-}
-
 namespace RoR2
 {
 	public enum BodyIndex
